@@ -81,7 +81,7 @@ public class RulesTests {
  static (int code, string err) RunInstallerCore(string arg) {
   string exe = typeof(Bootstrap699).Assembly.Location;
   bool mono = Type.GetType("Mono.Runtime") != null;
-  var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arg) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true };
+  var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arg) { UseShellExecute = false, RedirectStandardError = true };
   using (var p = Process.Start(psi)) { string err = p.StandardError.ReadToEnd(); p.WaitForExit(); return (p.ExitCode, err); }
  }
 
