@@ -40,8 +40,10 @@ static string Quote(string s){Need(s!=null&&!s.Contains("\0")&&!s.Contains("\n")
 static List<FileStream> Verify(string root,string helpers){
  var keep=new List<FileStream>();
  try{
-  string p=Safe(Path.Combine(root,"application-manifest.json"));Need(Hash(p)==Pins699.Bundle,"bundle_pin");
-  var m=J.Deserialize<Dictionary<string,object>>(File.ReadAllText(p,Encoding.UTF8));var files=(System.Collections.IEnumerable)m["files"];
+  // The manifest is held open like the files below and parsed from the same handle, so the bytes
+  // parsed are the bytes hashed.
+  string p=Safe(Path.Combine(root,"application-manifest.json"));var mf=new FileStream(p,FileMode.Open,FileAccess.Read,FileShare.Read);keep.Add(mf);Need(Hash(mf)==Pins699.Bundle,"bundle_pin");mf.Position=0;
+  var m=J.Deserialize<Dictionary<string,object>>(new StreamReader(mf,Encoding.UTF8).ReadToEnd());var files=(System.Collections.IEnumerable)m["files"];
   var seen=new HashSet<string>(StringComparer.OrdinalIgnoreCase){p};
   foreach(Dictionary<string,object> e in files){
    string rel=(string)e["path"];Need(!Path.IsPathRooted(rel) && Array.TrueForAll(rel.Split('/'),x=>x!=".." && x!="." && x!="") && !rel.Contains(":"),"member_path");
