@@ -14,7 +14,7 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 public static class OnlineBootstrap699 {
  static JavaScriptSerializer J=new JavaScriptSerializer{MaxJsonLength=16000000};
- static string Home,Cache; static volatile int Stage; static List<FileStream> Holds=new List<FileStream>();
+ static string Home,Cache; static volatile int Stage; static bool Seeded; static List<FileStream> Holds=new List<FileStream>();
  static void Need(bool b,string m){ if(!b) throw new InvalidDataException(m); }
  static string H(Stream s){ using(SHA256 a=SHA256.Create()) return BitConverter.ToString(a.ComputeHash(s)).Replace("-","").ToLowerInvariant(); }
  static string H(string p){ using(var s=File.OpenRead(p)) return H(s); }
@@ -43,9 +43,9 @@ public static class OnlineBootstrap699 {
   // A file already at dest is reused only if it matches the pinned size and hash. Otherwise Exact
   // throws and the file is not replaced.
   long bytes=Convert.ToInt64(a["bytes"]); string sha=(string)a["sha256"], url=(string)a["url"]; Safe(dest); if(File.Exists(dest)){Exact(dest,bytes,sha);return;}
-  // CreateNew on the .partial file makes a leftover partial from an earlier run fail instead of
-  // being appended to or reused.
-  Need(url.StartsWith("https://www.python.org/ftp/python/3.14.4/"),"seed_official_url"); string part=dest+".partial";
+  // A leftover partial from an earlier attempt is deleted, and CreateNew then makes sure it is never
+  // appended to or reused.
+  Need(url.StartsWith("https://www.python.org/ftp/python/3.14.4/"),"seed_official_url"); string part=dest+".partial"; File.Delete(part);
   // Redirects are not followed, so any answer other than a direct 200 fails the check below.
   var req=(HttpWebRequest)WebRequest.Create(url); req.AllowAutoRedirect=false; req.Proxy=null; req.Timeout=30000; req.ReadWriteTimeout=30000; req.UserAgent="Privavia-Installer/0.0.699";
   var sw=Stopwatch.StartNew();
@@ -120,8 +120,9 @@ public static class OnlineBootstrap699 {
   finally{foreach(var h in Holds)h.Dispose();}return code;
  }
  static void Prepare(Dictionary<string,object> plan,string root){
-  // ready.json marks a completed fetch, so later runs skip straight to verification.
-  Stage=1;if(!File.Exists(Path.Combine(Cache,"ready.json"))){Seed(plan);int code=Run(Path.Combine(Cache,"seed","runtime","python","python.exe"),new[]{"-I","-B","-X","utf8",Path.Combine(Home,"RuntimeFetch699.py"),"--cache",Cache},Home,Path.Combine(Cache,"download"));Need(code==0,"official_download_or_assembly_failed_check_setup_cache_logs");}
+  // ready.json marks a completed fetch, so later runs skip straight to verification. A retry in the
+  // window reuses the seed this run already verified and still holds open.
+  Stage=1;if(!File.Exists(Path.Combine(Cache,"ready.json"))){if(!Seeded){Seed(plan);Seeded=true;}int code=Run(Path.Combine(Cache,"seed","runtime","python","python.exe"),new[]{"-I","-B","-X","utf8",Path.Combine(Home,"RuntimeFetch699.py"),"--cache",Cache},Home,Path.Combine(Cache,"download"));Need(code==0,"official_download_or_assembly_failed_check_setup_cache_logs");}
   // Payload verification runs on every prepare, even when the fetch was skipped.
   Stage=2;int verify=Run(Path.Combine(Home,"InstallerCore.exe"),new[]{"--payload",root,"--check"},Home,null);Need(verify==0,"exact_payload_verification_failed");
  }
