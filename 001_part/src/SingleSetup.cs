@@ -112,7 +112,7 @@ public static class SingleSetup699 {
    if (workRoot == null) workRoot = Safe(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Privavia", "Setup"));
    // The first 16 hex characters of the pinned hash name the root, so each package build gets its
    // own folder.
-   Root = Safe(Path.Combine(workRoot, "babe9e3395dfdf6754051f99bde24cd6194500d824fcce773f35a8e1eb63889a".Substring(0, 16)));
+   Root = Safe(Path.Combine(workRoot, SinglePins699.Zip.Substring(0, 16)));
    string package = Safe(Path.Combine(Root, "package"));
    // Mutex name is derived from the lower-cased root, so different casings of one work root share
    // a lock.
@@ -124,7 +124,7 @@ public static class SingleSetup699 {
     try{try{owned=owner.WaitOne(0);}catch(AbandonedMutexException){throw new InvalidDataException("prior_installer_owner_unknown");} if(!owned)return 23;
     byte[] zip;
     using (Stream embedded = Assembly.GetExecutingAssembly().GetManifestResourceStream("OnlinePackage684")) {
-     Need(embedded != null && embedded.Length == 2060067L, "embedded_package_missing");
+     Need(embedded != null && embedded.Length == SinglePins699.Bytes, "embedded_package_missing");
      using (MemoryStream ms = new MemoryStream()) { embedded.CopyTo(ms); zip = ms.ToArray(); }
     }
     Need(Hash(new MemoryStream(zip)) == SinglePins699.Zip, "embedded_package_hash");

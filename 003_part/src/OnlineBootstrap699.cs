@@ -103,14 +103,14 @@ public static class OnlineBootstrap699 {
    // Every pinned file is opened and held before anything else runs, so it cannot change while in
    // use.
    foreach(var f in OnlinePins699.Files) Exact(Path.Combine(Home,f.Key.Replace('/',Path.DirectorySeparatorChar)),-1,f.Value);
-   var plan=Json(Path.Combine(Home,"download-plan699.json"));Need((string)plan["bundle_sha256"]=="3cc512020fff51eb957692ba228212f86415b7de8f35815d90452f4e681347b7","plan_bundle");
+   var plan=Json(Path.Combine(Home,"download-plan699.json"));Need((string)plan["bundle_sha256"]==OnlinePins699.Bundle,"plan_bundle");
    // One instance per install folder, keyed on the lowercased home path.
    var mutex=new Mutex(false,@"Local\PrivaviaOnline684-"+Home.ToLowerInvariant().GetHashCode().ToString("x"));bool locked=false;
    // An abandoned mutex means a previous run died mid-work, so this stops instead of continuing
    // over unknown state.
    try{try{locked=mutex.WaitOne(0);}catch(AbandonedMutexException){throw new InvalidDataException("prior_owner_unknown");}if(!locked)return 23;
     // Needs at least 2 GiB (2147483648 bytes) free on the cache drive before any download starts.
-    Directory.CreateDirectory(Cache);Need(new System.IO.DriveInfo(Path.GetPathRoot(Cache)).AvailableFreeSpace>=2147483648L, "need_2_GiB_free");string root=Safe(Path.Combine(Cache,"payload","3cc512020fff51eb957692ba228212f86415b7de8f35815d90452f4e681347b7"));
+    Directory.CreateDirectory(Cache);Need(new System.IO.DriveInfo(Path.GetPathRoot(Cache)).AvailableFreeSpace>=2147483648L, "need_2_GiB_free");string root=Safe(Path.Combine(Cache,"payload",OnlinePins699.Bundle));
     if(args.Length>0){Prepare(plan,root);code=args.Contains("--prepare-only")?0:Run(Path.Combine(Home,"InstallerCore.exe"),new List<string>{"--payload",root}.Concat(args),Home,null);}
     else {Application.EnableVisualStyles();var ui=new Ui(plan,root);Application.Run(ui);code=ui.Result;}
    }finally{if(locked)mutex.ReleaseMutex();mutex.Close();}
@@ -285,7 +285,7 @@ public static class OnlineBootstrap699 {
       // Progress bands: download 0–60, unpack 60–75, verify 77, install 78–96, first launch 97.
       // For example, half the archive bytes downloaded gives 30, with a floor of 2.
       if(got<total){target=Math.Max(2,60f*got/total);text="실행환경 받는 중 · "+got/1048576+" / "+total/1048576+" MB";}
-      else{target=60+15f*Math.Min(files,Count(Path.Combine(Cache,"payload","3cc512020fff51eb957692ba228212f86415b7de8f35815d90452f4e681347b7")))/files;text="받은 파일을 풀어 놓는 중";}
+      else{target=60+15f*Math.Min(files,Count(Path.Combine(Cache,"payload",OnlinePins699.Bundle)))/files;text="받은 파일을 풀어 놓는 중";}
       break;
      case 2:target=Math.Max(target,77);text="파일이 맞는지 확인하는 중";break;
      case 3:
@@ -294,7 +294,7 @@ public static class OnlineBootstrap699 {
        target=97;text="앱을 처음 여는 중";
        if(!launchedShown){launchedShown=true;status.Text="앱이 열렸어요! 앱을 닫으면 설치가 마무리돼요. 이 창은 먼저 닫아도 괜찮아요.";}
       }else{
-       target=Math.Max(target,78+18f*Math.Min(files,Count(Path.Combine(baseDir,"versions","3cc512020fff51eb957692ba228212f86415b7de8f35815d90452f4e681347b7")))/files);
+       target=Math.Max(target,78+18f*Math.Min(files,Count(Path.Combine(baseDir,"versions",OnlinePins699.Bundle)))/files);
        text="앱을 설치하는 중";
       }
       break;
