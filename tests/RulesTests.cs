@@ -16,12 +16,12 @@ public class RulesTests {
 
  [Fact]
  public void QuotingFollowsWindowsArgvRulesInAllThree() {
-  foreach (var (t, name) in new[] { (typeof(SingleSetup699), "Q"), (typeof(Bootstrap699), "Quote"), (typeof(OnlineBootstrap699), "Q") }) {
-   Assert.Equal("\"word\"", Call(t, name, "word"));
-   Assert.Equal("\"a\\\\\\\"b\"", Call(t, name, "a\\\"b"));
-   Assert.Equal("\"C:\\d\\\\\"", Call(t, name, "C:\\d\\"));
-   Assert.Equal("\"\"", Call(t, name, ""));
-   Assert.Throws<InvalidDataException>(() => Call(t, name, "a\nb"));
+  foreach (var t in new[] { typeof(SingleSetup699), typeof(Bootstrap699), typeof(OnlineBootstrap699) }) {
+   Assert.Equal("\"word\"", Call(t, "Quote", "word"));
+   Assert.Equal("\"a\\\\\\\"b\"", Call(t, "Quote", "a\\\"b"));
+   Assert.Equal("\"C:\\d\\\\\"", Call(t, "Quote", "C:\\d\\"));
+   Assert.Equal("\"\"", Call(t, "Quote", ""));
+   Assert.Throws<InvalidDataException>(() => Call(t, "Quote", "a\nb"));
   }
  }
 

@@ -32,7 +32,7 @@ public static class SingleSetup699 {
   return p;
  }
  static string Rel(string s) { Need(!string.IsNullOrEmpty(s) && !s.StartsWith("/") && !s.Contains(":") && !s.Contains("\\") && !s.Split('/').Any(x => x == "" || x == "." || x == ".." || x.EndsWith(".") || x.EndsWith(" ")), "package_path"); return s; }
- static string Q(string s) {
+ static string Quote(string s) {
   // Use one deterministic Windows ArgvQuote encoding, not UI metacharacters.
   Need(!s.Contains("\0") && !s.Contains("\n") && !s.Contains("\r"), "argument");
   var r = new System.Text.StringBuilder("\"");
@@ -131,7 +131,7 @@ public static class SingleSetup699 {
     VerifyAndExtract(package, zip);
     if (extractOnly) return 0;
     string entry = Path.Combine(package, "PrivaviaInstall.exe");
-    ProcessStartInfo psi = new ProcessStartInfo(entry){Arguments=string.Join(" ",setupArgs.Select(Q)),WorkingDirectory=package,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
+    ProcessStartInfo psi = new ProcessStartInfo(entry){Arguments=string.Join(" ",setupArgs.Select(Quote)),WorkingDirectory=package,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
     // Interpreter and search-path variables are removed so the inherited environment cannot
     // redirect what the installer loads; PATH is then reset to System32 only.
     string[] ambient={"PATH","PYTHONPATH","PYTHONHOME","NODE_OPTIONS","NODE_PATH","TCL_LIBRARY","TK_LIBRARY"};

@@ -16,8 +16,8 @@ public static class OnlineBootstrap699 {
  static JavaScriptSerializer J=new JavaScriptSerializer{MaxJsonLength=16000000};
  static string Home,Cache; static volatile int Stage; static bool Seeded; static List<FileStream> Holds=new List<FileStream>();
  static void Need(bool b,string m){ if(!b) throw new InvalidDataException(m); }
- static string H(Stream s){ using(SHA256 a=SHA256.Create()) return BitConverter.ToString(a.ComputeHash(s)).Replace("-","").ToLowerInvariant(); }
- static string H(string p){ using(var s=File.OpenRead(p)) return H(s); }
+ static string Hash(Stream s){ using(SHA256 a=SHA256.Create()) return BitConverter.ToString(a.ComputeHash(s)).Replace("-","").ToLowerInvariant(); }
+ static string Hash(string p){ using(var s=File.OpenRead(p)) return Hash(s); }
  /// <summary>
  /// Accepts only drive-letter absolute paths already in canonical form, so "..", "/" and similar
  /// aliases fail. No part may end in a dot or space, because Windows strips those, or contain ':',
@@ -32,12 +32,12 @@ public static class OnlineBootstrap699 {
  /// example, a\"b becomes "a\\\"b", and C:\dir\ becomes "C:\dir\\". NUL and line breaks cannot be
  /// carried, so they are rejected.
  /// </summary>
- static string Q(string s){ Need(!s.Contains("\0")&&!s.Contains("\n")&&!s.Contains("\r"),"arg"); var a=new StringBuilder("\""); int backslashes=0; foreach(char c in s){ if(c=='\\'){backslashes++;continue;} a.Append('\\',c=='"'?backslashes*2+1:backslashes); a.Append(c); backslashes=0;} a.Append('\\',backslashes*2); a.Append('"'); return a.ToString(); }
+ static string Quote(string s){ Need(!s.Contains("\0")&&!s.Contains("\n")&&!s.Contains("\r"),"arg"); var a=new StringBuilder("\""); int backslashes=0; foreach(char c in s){ if(c=='\\'){backslashes++;continue;} a.Append('\\',c=='"'?backslashes*2+1:backslashes); a.Append(c); backslashes=0;} a.Append('\\',backslashes*2); a.Append('"'); return a.ToString(); }
  /// <summary>
  /// The stream stays open in Holds with FileShare.Read, so the verified file cannot be rewritten
  /// until Main's finally disposes it. A size below zero skips only the length check.
  /// </summary>
- static void Exact(string p,long size,string sha){ Safe(p); var s=new FileStream(p,FileMode.Open,FileAccess.Read,FileShare.Read); Holds.Add(s); Need((size<0||s.Length==size)&&H(s)==sha,"file_hash:"+Path.GetFileName(p)); }
+ static void Exact(string p,long size,string sha){ Safe(p); var s=new FileStream(p,FileMode.Open,FileAccess.Read,FileShare.Read); Holds.Add(s); Need((size<0||s.Length==size)&&Hash(s)==sha,"file_hash:"+Path.GetFileName(p)); }
  static Dictionary<string,object> Json(string p){return J.Deserialize<Dictionary<string,object>>(File.ReadAllText(p,Encoding.UTF8));}
  static void Download(Dictionary<string,object> a,string dest){
   // A file already at dest is reused only if it matches the pinned size and hash. Otherwise Exact
@@ -54,7 +54,7 @@ public static class OnlineBootstrap699 {
   using(var resp=(HttpWebResponse)req.GetResponse()){ Need(resp.StatusCode==HttpStatusCode.OK&&(resp.ContentLength<0||resp.ContentLength==bytes),"seed_response"); using(var input=resp.GetResponseStream()) using(var output=new FileStream(part,FileMode.CreateNew,FileAccess.Write,FileShare.None)){ var buf=new byte[1024*1024]; long n=0;int r; while((r=input.Read(buf,0,buf.Length))>0){n+=r; Need(n<=bytes&&sw.Elapsed.TotalSeconds<=600,"seed_download_limit"); output.Write(buf,0,r);} Need(n==bytes,"seed_size"); } }
   // The file is moved into place only after its hash matches, so dest never holds unverified
   // bytes.
-  Need(H(part)==sha,"seed_sha256"); File.Move(part,dest); Exact(dest,bytes,sha);
+  Need(Hash(part)==sha,"seed_sha256"); File.Move(part,dest); Exact(dest,bytes,sha);
  }
  static void Seed(Dictionary<string,object> plan){
   // A seed folder without ready.json is left over from an earlier attempt. It is kept for
@@ -76,7 +76,7 @@ public static class OnlineBootstrap699 {
   foreach(Dictionary<string,object> e in (System.Collections.IEnumerable)plan["generated"]) if((string)e["recipe"]=="owned_python_pth"){ string target=Safe(Path.Combine(ready,((string)e["path"]).Replace('/',Path.DirectorySeparatorChar))); using(var o=new FileStream(target,FileMode.CreateNew,FileAccess.Write)){ var bytes=Encoding.UTF8.GetBytes((string)e["text"]); o.Write(bytes,0,bytes.Length);} Exact(target,Convert.ToInt64(e["bytes"]),(string)e["sha256"]);}
  }
  static int Run(string exe,IEnumerable<string> args,string cwd,string output){
-  var psi=new ProcessStartInfo(exe){Arguments=string.Join(" ",args.Select(Q)),WorkingDirectory=cwd,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
+  var psi=new ProcessStartInfo(exe){Arguments=string.Join(" ",args.Select(Quote)),WorkingDirectory=cwd,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
   // Inherited interpreter and library search variables are removed so the child cannot load code
   // from outside its own folders. PATH is rebuilt as just the exe folder plus System32.
   foreach(string k in new[]{"PATH","PYTHONPATH","PYTHONHOME","NODE_OPTIONS","NODE_PATH","TCL_LIBRARY","TK_LIBRARY"})psi.EnvironmentVariables.Remove(k);
@@ -161,7 +161,7 @@ public static class OnlineBootstrap699 {
    open=Btn("설치 폴더 열기",28,536,170,44,false,this);open.Visible=false;
    go=Btn("설치하기",372,536,200,44,true,this);AcceptButton=go;
    findBase.Click+=(s,e)=>Choose(baseBox,"프로그램을 둘 부모 폴더를 골라 주세요");findData.Click+=(s,e)=>Choose(dataBox,"자료를 둘 부모 폴더를 골라 주세요");baseBox.TextChanged+=(s,e)=>Preview();dataBox.TextChanged+=(s,e)=>Preview();Preview();
-   go.Click+=(s,e)=>Go();open.Click+=(s,e)=>{try{if(baseDir!=null&&Directory.Exists(baseDir))Process.Start("explorer.exe",Q(baseDir));}catch{}};
+   go.Click+=(s,e)=>Go();open.Click+=(s,e)=>{try{if(baseDir!=null&&Directory.Exists(baseDir))Process.Start("explorer.exe",Quote(baseDir));}catch{}};
    tick=new System.Windows.Forms.Timer{Interval=250};tick.Tick+=(s,e)=>Tick();tick.Start();FormClosing+=GuardClose;
    BuildTitleBar();
   }
