@@ -16,7 +16,7 @@ using System.Linq;
 /// </summary>
 public static class SingleSetup699 {
  static string Root;
- static JavaScriptSerializer J = new JavaScriptSerializer { MaxJsonLength = 2000000 };
+ static JavaScriptSerializer Serializer = new JavaScriptSerializer { MaxJsonLength = 2000000 };
  static List<FileStream> Holds = new List<FileStream>();
  static void Need(bool b, string m) { if (!b) throw new InvalidDataException(m); }
  static string Hash(Stream s) { using (SHA256 h = SHA256.Create()) return BitConverter.ToString(h.ComputeHash(s)).Replace("-", "").ToLowerInvariant(); }
@@ -139,13 +139,13 @@ public static class SingleSetup699 {
     string root=Environment.GetEnvironmentVariable("SystemRoot"); psi.EnvironmentVariables["SystemRoot"]=root; psi.EnvironmentVariables["SystemDrive"]=Path.GetPathRoot(root).TrimEnd('\\'); psi.EnvironmentVariables["PATH"]=Path.Combine(root,"System32");
     // A launch record is written before waiting, so a crash during install still leaves the
     // child's pid on disk.
-    using(var child=Process.Start(psi)){ File.WriteAllText(Path.Combine(Root,"child-"+child.Id+".json"),J.Serialize(new{pid=child.Id,launched=true,entry=entry}),System.Text.Encoding.UTF8); child.WaitForExit(); File.WriteAllText(Path.Combine(Root,"child-"+child.Id+"-exit.json"),J.Serialize(new{pid=child.Id,code=child.ExitCode,terminal=true}),System.Text.Encoding.UTF8); return child.ExitCode;}
+    using(var child=Process.Start(psi)){ File.WriteAllText(Path.Combine(Root,"child-"+child.Id+".json"),Serializer.Serialize(new{pid=child.Id,launched=true,entry=entry}),System.Text.Encoding.UTF8); child.WaitForExit(); File.WriteAllText(Path.Combine(Root,"child-"+child.Id+"-exit.json"),Serializer.Serialize(new{pid=child.Id,code=child.ExitCode,terminal=true}),System.Text.Encoding.UTF8); return child.ExitCode;}
     } finally { if(owned) owner.ReleaseMutex(); }
    }
   } catch (Exception ex) {
    // Errors while writing the failure record are swallowed so the original exception still yields
    // exit code 17.
-   try{ if(Root!=null&&Directory.Exists(Root)) File.WriteAllText(Path.Combine(Root,"failure-"+Guid.NewGuid().ToString("N")+".json"),J.Serialize(new{error=ex.GetType().Name,message=ex.Message,terminal=true,launched=false}),System.Text.Encoding.UTF8);}catch{}
+   try{ if(Root!=null&&Directory.Exists(Root)) File.WriteAllText(Path.Combine(Root,"failure-"+Guid.NewGuid().ToString("N")+".json"),Serializer.Serialize(new{error=ex.GetType().Name,message=ex.Message,terminal=true,launched=false}),System.Text.Encoding.UTF8);}catch{}
    // The message box is shown only when run without arguments.
    if (args.Length == 0) MessageBox.Show("설치를 시작하지 못했습니다. 기존 자료는 보존했습니다.\n" + ex.Message, "H-Supporter 설치");
    return 17;

@@ -13,7 +13,7 @@ using System.Diagnostics;
 
 public static class Pins699{public const string Bundle="3cc512020fff51eb957692ba228212f86415b7de8f35815d90452f4e681347b7";public static readonly Dictionary<string,string> Helpers=new Dictionary<string,string>{{"installer699.py","78fe7008bb3d393bd2a172e098a23f2a778978bba1dde739007d73f91c703c03"},{"trust699.py","01402961f131df65388cad0a618f0b3a1fb68e409a5ea88c051743f8f77baf1f"},{"flow699.py","c2b9cdc77e36f71096cd7b07a151a4cc4e45e761c527a94d4cd342971038accb"}};}
 public static class Bootstrap699{
-static JavaScriptSerializer J=new JavaScriptSerializer{MaxJsonLength=16000000};
+static JavaScriptSerializer Serializer=new JavaScriptSerializer{MaxJsonLength=16000000};
 static void Need(bool b,string m){if(!b)throw new InvalidDataException(m);}
 static string Hash(Stream s){using(var a=SHA256.Create())return BitConverter.ToString(a.ComputeHash(s)).Replace("-","").ToLowerInvariant();}
 static string Hash(string p){using(var f=File.OpenRead(p))return Hash(f);}
@@ -43,7 +43,7 @@ static List<FileStream> Verify(string root,string helpers){
   // The manifest is held open like the files below and parsed from the same handle, so the bytes
   // parsed are the bytes hashed.
   string p=Safe(Path.Combine(root,"application-manifest.json"));var mf=new FileStream(p,FileMode.Open,FileAccess.Read,FileShare.Read);keep.Add(mf);Need(Hash(mf)==Pins699.Bundle,"bundle_pin");mf.Position=0;
-  var m=J.Deserialize<Dictionary<string,object>>(new StreamReader(mf,Encoding.UTF8).ReadToEnd());var files=(System.Collections.IEnumerable)m["files"];
+  var m=Serializer.Deserialize<Dictionary<string,object>>(new StreamReader(mf,Encoding.UTF8).ReadToEnd());var files=(System.Collections.IEnumerable)m["files"];
   var seen=new HashSet<string>(StringComparer.OrdinalIgnoreCase){p};
   foreach(Dictionary<string,object> e in files){
    string rel=(string)e["path"];Need(!Path.IsPathRooted(rel) && Array.TrueForAll(rel.Split('/'),x=>x!=".." && x!="." && x!="") && !rel.Contains(":"),"member_path");
@@ -112,7 +112,7 @@ static void ValidateArgs(string[] a){
   var bytes=ProtectedData.Unprotect(File.ReadAllBytes(Path.Combine(helpers,"installation.dpapi")),null,DataProtectionScope.CurrentUser);
   // The decrypted record ties the install to this folder, this bundle pin and the hash of this
   // exact executable. Replacing the executable breaks the binding.
-  var record=J.Deserialize<Dictionary<string,object>>(Encoding.UTF8.GetString(bytes));Need((string)record["contract"]=="C05-local-first-install699/v1" && Safe((string)record["install_root"])==appData && (string)record["bundle_sha256"]==Pins699.Bundle && (string)record["bootstrap_sha256"]==Hash(self),"install_binding");
+  var record=Serializer.Deserialize<Dictionary<string,object>>(Encoding.UTF8.GetString(bytes));Need((string)record["contract"]=="C05-local-first-install699/v1" && Safe((string)record["install_root"])==appData && (string)record["bundle_sha256"]==Pins699.Bundle && (string)record["bootstrap_sha256"]==Hash(self),"install_binding");
   versioned=Path.Combine(appData,"versions",Pins699.Bundle);
  }else{
   helpers=appData;
@@ -164,7 +164,7 @@ static void ValidateArgs(string[] a){
  }
  }catch(Exception ex){
   if(args.Contains("--check"))Console.Error.WriteLine(ex.GetType().Name+":"+ex.Message);
-  else if(args.Contains("--install")){var body=Encoding.UTF8.GetBytes(J.Serialize(new{error=ex.GetType().Name,message=ex.Message,downgrade_evidence_written=false})+"\n");using(var e=Console.OpenStandardError())e.Write(body,0,body.Length);}
+  else if(args.Contains("--install")){var body=Encoding.UTF8.GetBytes(Serializer.Serialize(new{error=ex.GetType().Name,message=ex.Message,downgrade_evidence_written=false})+"\n");using(var e=Console.OpenStandardError())e.Write(body,0,body.Length);}
   else MessageBox.Show("설치를 진행하지 못했습니다. 기존 자료는 그대로 유지됩니다.\n"+ex.Message,"H-Supporter 설치");
   // Every failure maps to exit code 17. The report goes to stderr for --check and --install, and
   // to a message box otherwise.

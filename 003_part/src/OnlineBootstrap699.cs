@@ -13,7 +13,7 @@ using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 public static class OnlineBootstrap699 {
- static JavaScriptSerializer J=new JavaScriptSerializer{MaxJsonLength=16000000};
+ static JavaScriptSerializer Serializer=new JavaScriptSerializer{MaxJsonLength=16000000};
  static string Home,Cache; static volatile int Stage; static bool Seeded; static List<FileStream> Holds=new List<FileStream>();
  static void Need(bool b,string m){ if(!b) throw new InvalidDataException(m); }
  static string Hash(Stream s){ using(SHA256 a=SHA256.Create()) return BitConverter.ToString(a.ComputeHash(s)).Replace("-","").ToLowerInvariant(); }
@@ -38,7 +38,7 @@ public static class OnlineBootstrap699 {
  /// until Main's finally disposes it. A size below zero skips only the length check.
  /// </summary>
  static void Exact(string p,long size,string sha){ Safe(p); var s=new FileStream(p,FileMode.Open,FileAccess.Read,FileShare.Read); Holds.Add(s); Need((size<0||s.Length==size)&&Hash(s)==sha,"file_hash:"+Path.GetFileName(p)); }
- static Dictionary<string,object> Json(string p){return J.Deserialize<Dictionary<string,object>>(File.ReadAllText(p,Encoding.UTF8));}
+ static Dictionary<string,object> Json(string p){return Serializer.Deserialize<Dictionary<string,object>>(File.ReadAllText(p,Encoding.UTF8));}
  static void Download(Dictionary<string,object> a,string dest){
   // A file already at dest is reused only if it matches the pinned size and hash. Otherwise Exact
   // throws and the file is not replaced.
@@ -83,7 +83,7 @@ public static class OnlineBootstrap699 {
   string root=Environment.GetEnvironmentVariable("SystemRoot");psi.EnvironmentVariables["SystemRoot"]=root;psi.EnvironmentVariables["SystemDrive"]=Path.GetPathRoot(root).TrimEnd('\\');psi.EnvironmentVariables["PATH"]=Path.GetDirectoryName(exe)+";"+Path.Combine(root,"System32"); if(output!=null){psi.RedirectStandardOutput=true;psi.RedirectStandardError=true;psi.StandardOutputEncoding=Encoding.UTF8;psi.StandardErrorEncoding=Encoding.UTF8;}
   // The child record is written right after start, before waiting, so a crash leaves the pid on
   // disk. Async reads begin only after Start, as Process requires.
-  using(var p=new Process{StartInfo=psi}){DataReceivedEventHandler onOut=null,onErr=null;var so=new StringBuilder();var se=new StringBuilder();if(output!=null){onOut=(s,e)=>{if(e.Data!=null)lock(so)so.AppendLine(e.Data);};onErr=(s,e)=>{if(e.Data!=null)lock(se)se.AppendLine(e.Data);};p.OutputDataReceived+=onOut;p.ErrorDataReceived+=onErr;} Need(p.Start(),"child_start");File.WriteAllText(Path.Combine(Cache,"child-"+p.Id+".json"),J.Serialize(new{pid=p.Id,exe,owned=true}),Encoding.UTF8);if(output!=null){p.BeginOutputReadLine();p.BeginErrorReadLine();}p.WaitForExit();if(output!=null){File.WriteAllText(output+".stdout.log",so.ToString(),Encoding.UTF8);File.WriteAllText(output+".stderr.log",se.ToString(),Encoding.UTF8);}File.WriteAllText(Path.Combine(Cache,"child-"+p.Id+"-exit.json"),J.Serialize(new{pid=p.Id,code=p.ExitCode,owned=true}),Encoding.UTF8);return p.ExitCode;}
+  using(var p=new Process{StartInfo=psi}){DataReceivedEventHandler onOut=null,onErr=null;var so=new StringBuilder();var se=new StringBuilder();if(output!=null){onOut=(s,e)=>{if(e.Data!=null)lock(so)so.AppendLine(e.Data);};onErr=(s,e)=>{if(e.Data!=null)lock(se)se.AppendLine(e.Data);};p.OutputDataReceived+=onOut;p.ErrorDataReceived+=onErr;} Need(p.Start(),"child_start");File.WriteAllText(Path.Combine(Cache,"child-"+p.Id+".json"),Serializer.Serialize(new{pid=p.Id,exe,owned=true}),Encoding.UTF8);if(output!=null){p.BeginOutputReadLine();p.BeginErrorReadLine();}p.WaitForExit();if(output!=null){File.WriteAllText(output+".stdout.log",so.ToString(),Encoding.UTF8);File.WriteAllText(output+".stderr.log",se.ToString(),Encoding.UTF8);}File.WriteAllText(Path.Combine(Cache,"child-"+p.Id+"-exit.json"),Serializer.Serialize(new{pid=p.Id,code=p.ExitCode,owned=true}),Encoding.UTF8);return p.ExitCode;}
  }
  /// <summary>
  /// Each flag may appear at most once. --install needs --base and --data together or neither, and
@@ -114,8 +114,8 @@ public static class OnlineBootstrap699 {
     if(args.Length>0){Prepare(plan,root);code=args.Contains("--prepare-only")?0:Run(Path.Combine(Home,"InstallerCore.exe"),new List<string>{"--payload",root}.Concat(args),Home,null);}
     else {Application.EnableVisualStyles();var ui=new Ui(plan,root);Application.Run(ui);code=ui.Result;}
    }finally{if(locked)mutex.ReleaseMutex();mutex.Close();}
-  }catch(Exception e){try{if(Cache!=null&&Directory.Exists(Cache))File.WriteAllText(Path.Combine(Cache,"failure.json"),J.Serialize(new{type=e.GetType().Name,message=e.Message,owned=true,cleanup_claimed=false}),Encoding.UTF8);}catch{}
-   try{if(Home!=null&&Directory.Exists(Home)&&!Directory.Exists(Cache))File.WriteAllText(Path.Combine(Home,"bootstrap-failure-"+Guid.NewGuid().ToString("N")+".json"),J.Serialize(new{type=e.GetType().Name,message=e.Message,cache_created=false}),Encoding.UTF8);}catch{}
+  }catch(Exception e){try{if(Cache!=null&&Directory.Exists(Cache))File.WriteAllText(Path.Combine(Cache,"failure.json"),Serializer.Serialize(new{type=e.GetType().Name,message=e.Message,owned=true,cleanup_claimed=false}),Encoding.UTF8);}catch{}
+   try{if(Home!=null&&Directory.Exists(Home)&&!Directory.Exists(Cache))File.WriteAllText(Path.Combine(Home,"bootstrap-failure-"+Guid.NewGuid().ToString("N")+".json"),Serializer.Serialize(new{type=e.GetType().Name,message=e.Message,cache_created=false}),Encoding.UTF8);}catch{}
    if(args.Length==0)MessageBox.Show("설치를 시작하지 못했어요. 받은 자료는 그대로 두었어요.\n"+Ui.Friendly(e.Message), "H-Supporter 설치");code=17;}
   finally{foreach(var h in Holds)h.Dispose();}return code;
  }
@@ -135,14 +135,14 @@ public static class OnlineBootstrap699 {
   public int Result=0;
   [System.Runtime.InteropServices.DllImport("user32.dll")] static extern bool ReleaseCapture();
   [System.Runtime.InteropServices.DllImport("user32.dll")] static extern IntPtr SendMessage(IntPtr h,int m,IntPtr w,IntPtr l);
-  static Font F(float size,bool bold){return new Font("Malgun Gothic",size,bold?FontStyle.Bold:FontStyle.Regular);}
-  Label Lbl(string text,int x,int y,int w,int h,float size,bool bold,Color color,Control parent){var l=new Label{Text=text,Left=x,Top=y,Width=w,Height=h,Font=F(size,bold),ForeColor=color,BackColor=Color.Transparent};parent.Controls.Add(l);return l;}
-  TextBox Box(string value,int x,int y,int w,Control parent){var t=new TextBox{Text=value,Left=x,Top=y,Width=w,Font=F(10.5f,false),BorderStyle=BorderStyle.FixedSingle,ForeColor=Ink};parent.Controls.Add(t);return t;}
-  Button Btn(string text,int x,int y,int w,int h,bool primary,Control parent){var b=new Button{Text=text,Left=x,Top=y,Width=w,Height=h,Font=F(primary?11f:9.5f,primary),FlatStyle=FlatStyle.Flat,BackColor=primary?Pink:Soft,ForeColor=primary?Color.White:Pink,Cursor=Cursors.Hand,UseVisualStyleBackColor=false};b.FlatAppearance.BorderSize=0;parent.Controls.Add(b);return b;}
+  static Font UiFont(float size,bool bold){return new Font("Malgun Gothic",size,bold?FontStyle.Bold:FontStyle.Regular);}
+  Label Lbl(string text,int x,int y,int w,int h,float size,bool bold,Color color,Control parent){var l=new Label{Text=text,Left=x,Top=y,Width=w,Height=h,Font=UiFont(size,bold),ForeColor=color,BackColor=Color.Transparent};parent.Controls.Add(l);return l;}
+  TextBox Box(string value,int x,int y,int w,Control parent){var t=new TextBox{Text=value,Left=x,Top=y,Width=w,Font=UiFont(10.5f,false),BorderStyle=BorderStyle.FixedSingle,ForeColor=Ink};parent.Controls.Add(t);return t;}
+  Button Btn(string text,int x,int y,int w,int h,bool primary,Control parent){var b=new Button{Text=text,Left=x,Top=y,Width=w,Height=h,Font=UiFont(primary?11f:9.5f,primary),FlatStyle=FlatStyle.Flat,BackColor=primary?Pink:Soft,ForeColor=primary?Color.White:Pink,Cursor=Cursors.Hand,UseVisualStyleBackColor=false};b.FlatAppearance.BorderSize=0;parent.Controls.Add(b);return b;}
   public Ui(Dictionary<string,object> plan,string root){
    this.plan=plan;this.root=root;total=Convert.ToInt64(plan["archive_bytes"]);files=Convert.ToInt32(plan["product_files"]);
    Text="H-Supporter 설치";ClientSize=new Size(600,600);
-   FormBorderStyle=FormBorderStyle.FixedSingle;MaximizeBox=false;StartPosition=FormStartPosition.CenterScreen;BackColor=Bg;Font=F(10,false);try{Icon=Icon.ExtractAssociatedIcon(Application.ExecutablePath);}catch{}
+   FormBorderStyle=FormBorderStyle.FixedSingle;MaximizeBox=false;StartPosition=FormStartPosition.CenterScreen;BackColor=Bg;Font=UiFont(10,false);try{Icon=Icon.ExtractAssociatedIcon(Application.ExecutablePath);}catch{}
    string defaultBase=Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); // product intentionally lives under AppData\Local\PrivaviaApp; user-chosen parents are still exact and collision-checked.
    Lbl("H-Supporter 설치",28,22,540,Bar,19,true,Pink,this);
    Lbl("방송 도우미를 내 PC에 설치해요. 기존 파일은 덮지 않고, 키는 비어 있고 수신은 꺼진 채로 시작해요.",30,64,540,Bar,9.5f,false,Mute,this);
@@ -246,7 +246,7 @@ public static class OnlineBootstrap699 {
    }){IsBackground=false}.Start();
   }
   static string LastMessage(string path){
-   try{var lines=File.ReadAllLines(path,Encoding.UTF8);for(int i=lines.Length-1;i>=0;i--){string x=lines[i].Trim();if(x.StartsWith("{")){var m=J.Deserialize<Dictionary<string,object>>(x);if(m!=null&&m.ContainsKey("message"))return Friendly(Convert.ToString(m["message"]));}}}catch{}return null;
+   try{var lines=File.ReadAllLines(path,Encoding.UTF8);for(int i=lines.Length-1;i>=0;i--){string x=lines[i].Trim();if(x.StartsWith("{")){var m=Serializer.Deserialize<Dictionary<string,object>>(x);if(m!=null&&m.ContainsKey("message"))return Friendly(Convert.ToString(m["message"]));}}}catch{}return null;
   }
   internal static string Friendly(string m){m=m??"";
    if(m.Contains("download")||m.Contains("seed_"))return "실행환경을 내려받지 못했어요. 인터넷 연결을 확인해 주세요."+" ("+m+")";
