@@ -100,31 +100,31 @@ static void ValidateArgs(string[] a){
  AppContext.SetSwitch("Switch.System.IO.UseLegacyPathHandling",false);
  AppContext.SetSwitch("Switch.System.IO.BlockLongPaths",false);
  try{
- string self=Safe(Assembly.GetExecutingAssembly().Location),appData=Path.GetDirectoryName(self);
- bool installed=File.Exists(Path.Combine(appData,"control","installation.dpapi"));
+ string self=Safe(Assembly.GetExecutingAssembly().Location),home=Path.GetDirectoryName(self);
+ bool installed=File.Exists(Path.Combine(home,"control","installation.dpapi"));
  bool check=Array.Exists(args,x=>x=="--check"),inspectUi=Array.Exists(args,x=>x=="--inspect-ui");
  string helpers,versioned;
  if(installed){
   // Installed mode accepts only these exact argument lists. The shortcut flags are reachable only
   // here, since ValidateArgs would reject them.
   Need(args.Length==0 || args.SequenceEqual(new[]{"--check"}) || args.SequenceEqual(new[]{"--create-shortcut"}) || args.SequenceEqual(new[]{"--check-shortcut"}),"installed_args");
-  helpers=Path.Combine(appData,"control");
+  helpers=Path.Combine(home,"control");
   var bytes=ProtectedData.Unprotect(File.ReadAllBytes(Path.Combine(helpers,"installation.dpapi")),null,DataProtectionScope.CurrentUser);
   // The decrypted record ties the install to this folder, this bundle pin and the hash of this
   // exact executable. Replacing the executable breaks the binding.
-  var record=Serializer.Deserialize<Dictionary<string,object>>(Encoding.UTF8.GetString(bytes));Need((string)record["contract"]=="C05-local-first-install699/v1" && Safe((string)record["install_root"])==appData && (string)record["bundle_sha256"]==Pins699.Bundle && (string)record["bootstrap_sha256"]==Hash(self),"install_binding");
-  versioned=Path.Combine(appData,"versions",Pins699.Bundle);
+  var record=Serializer.Deserialize<Dictionary<string,object>>(Encoding.UTF8.GetString(bytes));Need((string)record["contract"]=="C05-local-first-install699/v1" && Safe((string)record["install_root"])==home && (string)record["bundle_sha256"]==Pins699.Bundle && (string)record["bootstrap_sha256"]==Hash(self),"install_binding");
+  versioned=Path.Combine(home,"versions",Pins699.Bundle);
  }else{
-  helpers=appData;
+  helpers=home;
   // ValidateArgs guarantees a value follows --payload before pi+1 is read below.
   int pi=Array.IndexOf(args,"--payload");ValidateArgs(args);
-  string payload=pi>=0?Safe(args[pi+1]):Path.Combine(appData,"payload",Pins699.Bundle);
+  string payload=pi>=0?Safe(args[pi+1]):Path.Combine(home,"payload",Pins699.Bundle);
   versioned=payload;
  }
  versioned=Safe(versioned);Need(Path.GetFileName(versioned)==Pins699.Bundle,"bundle_directory");
  // One lock per install folder. The folder is lower-cased before hashing so case variants share
  // the mutex.
- using(var mutex=new Mutex(false,"Local\\HachuInstall699-"+HashBytes(Encoding.UTF8.GetBytes(appData.ToLowerInvariant())))){
+ using(var mutex=new Mutex(false,"Local\\HachuInstall699-"+HashBytes(Encoding.UTF8.GetBytes(home.ToLowerInvariant())))){
   bool owned=false;
   // An abandoned mutex still grants ownership. If another instance holds it, exit code 23 is
   // returned immediately.
@@ -134,13 +134,13 @@ static void ValidateArgs(string[] a){
   var keep=Verify(versioned,helpers);
   try{
   if(check)return 0;
-  if(installed && (args.Contains("--create-shortcut")||args.Contains("--check-shortcut"))){Shortcut(self,appData,args.Contains("--create-shortcut"));return 0;}
+  if(installed && (args.Contains("--create-shortcut")||args.Contains("--check-shortcut"))){Shortcut(self,home,args.Contains("--create-shortcut"));return 0;}
   string python=Path.Combine(versioned,"runtime","python","pythonw.exe");
   string helper=Path.Combine(helpers,"installer699.py");
   // -I isolates the interpreter from user site and environment, and -B stops it writing bytecode
   // into the verified bundle.
   var mode=new List<string>{"-I","-B","-X","utf8",helper};
-  if(installed){mode.AddRange(new[]{"--open","--base",appData});}
+  if(installed){mode.AddRange(new[]{"--open","--base",home});}
   else{
    mode.AddRange(new[]{args.Contains("--install")?"--install":"--gui","--source",versioned,"--bootstrap",self});if(inspectUi)mode.Add("--inspect-ui");
    foreach(string name in new[]{"--base","--data","--sender","--broadcaster"}){int i=Array.IndexOf(args,name);if(i>=0)mode.AddRange(new[]{name,args[i+1]});}

@@ -59,9 +59,9 @@ public static class OnlineBootstrap699 {
  static void Seed(Dictionary<string,object> plan){
   // A seed folder without ready.json is left over from an earlier attempt. It is kept for
   // inspection rather than overwritten.
-  string ready=Safe(Path.Combine(Cache,"seed")); Need(!Directory.Exists(ready),"existing_seed_without_ready_preserved");
+  string seed=Safe(Path.Combine(Cache,"seed")); Need(!Directory.Exists(seed),"existing_seed_without_ready_preserved");
   Dictionary<string,object> python=null; foreach(Dictionary<string,object> a in (System.Collections.IEnumerable)plan["archives"]) if((string)a["id"]=="cpython") python=a; Need(python!=null,"python_input");
-  string down=Safe(Path.Combine(Cache,"downloads")); Directory.CreateDirectory(down); string archive=Safe(Path.Combine(down,(string)python["cache_name"])); Download(python,archive); Directory.CreateDirectory(ready);
+  string down=Safe(Path.Combine(Cache,"downloads")); Directory.CreateDirectory(down); string archive=Safe(Path.Combine(down,(string)python["cache_name"])); Download(python,archive); Directory.CreateDirectory(seed);
   using(var z=ZipFile.OpenRead(archive)){
    var entries=new Dictionary<string,ZipArchiveEntry>(StringComparer.OrdinalIgnoreCase);long total=0;
    // The top 16 bits of the external attributes hold a Unix mode. Only none, a regular file
@@ -70,10 +70,10 @@ public static class OnlineBootstrap699 {
    foreach(ZipArchiveEntry e in z.Entries){ string n=Rel(e.FullName); Need(!entries.ContainsKey(n),"zip_collision"); int mode=(e.ExternalAttributes>>16)&0xF000; Need(mode==0||mode==0x8000||mode==0x4000,"zip_special"); total+=e.Length; Need(total<2147483648L,"zip_limit"); entries.Add(n,e);}
    // Only cpython files under runtime/python/ are unpacked here. A member missing from the archive
    // throws KeyNotFoundException, and CreateNew refuses to overwrite an existing file.
-   foreach(Dictionary<string,object> f in (System.Collections.IEnumerable)plan["files"]){ if((string)f["archive_id"]!="cpython"||!((string)f["path"]).StartsWith("runtime/python/"))continue; string target=Safe(Path.Combine(ready,Rel((string)f["path"]).Replace('/',Path.DirectorySeparatorChar))); var ze=entries[(string)f["member"]]; Need(ze.Length==Convert.ToInt64(f["bytes"]),"seed_member_size"); Directory.CreateDirectory(Path.GetDirectoryName(target)); using(var i=ze.Open()) using(var o=new FileStream(target,FileMode.CreateNew,FileAccess.Write,FileShare.None)) i.CopyTo(o); Exact(target,Convert.ToInt64(f["bytes"]),(string)f["sha256"]);}
+   foreach(Dictionary<string,object> f in (System.Collections.IEnumerable)plan["files"]){ if((string)f["archive_id"]!="cpython"||!((string)f["path"]).StartsWith("runtime/python/"))continue; string target=Safe(Path.Combine(seed,Rel((string)f["path"]).Replace('/',Path.DirectorySeparatorChar))); var ze=entries[(string)f["member"]]; Need(ze.Length==Convert.ToInt64(f["bytes"]),"seed_member_size"); Directory.CreateDirectory(Path.GetDirectoryName(target)); using(var i=ze.Open()) using(var o=new FileStream(target,FileMode.CreateNew,FileAccess.Write,FileShare.None)) i.CopyTo(o); Exact(target,Convert.ToInt64(f["bytes"]),(string)f["sha256"]);}
   }
   // The generated file is written fresh and must still match the size and hash in the plan.
-  foreach(Dictionary<string,object> e in (System.Collections.IEnumerable)plan["generated"]) if((string)e["recipe"]=="owned_python_pth"){ string target=Safe(Path.Combine(ready,((string)e["path"]).Replace('/',Path.DirectorySeparatorChar))); using(var o=new FileStream(target,FileMode.CreateNew,FileAccess.Write)){ var bytes=Encoding.UTF8.GetBytes((string)e["text"]); o.Write(bytes,0,bytes.Length);} Exact(target,Convert.ToInt64(e["bytes"]),(string)e["sha256"]);}
+  foreach(Dictionary<string,object> e in (System.Collections.IEnumerable)plan["generated"]) if((string)e["recipe"]=="owned_python_pth"){ string target=Safe(Path.Combine(seed,((string)e["path"]).Replace('/',Path.DirectorySeparatorChar))); using(var o=new FileStream(target,FileMode.CreateNew,FileAccess.Write)){ var bytes=Encoding.UTF8.GetBytes((string)e["text"]); o.Write(bytes,0,bytes.Length);} Exact(target,Convert.ToInt64(e["bytes"]),(string)e["sha256"]);}
  }
  static int Run(string exe,IEnumerable<string> args,string cwd,string output){
   var psi=new ProcessStartInfo(exe){Arguments=string.Join(" ",args.Select(Quote)),WorkingDirectory=cwd,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
