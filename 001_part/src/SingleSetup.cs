@@ -24,8 +24,7 @@ public static class SingleSetup699 {
  static string Safe(string p) {
   Need(Path.IsPathRooted(p) && p.Length > 3 && p[1] == ':' && !p.StartsWith("\\\\"), "absolute_local_path");
   Need(p == Path.GetFullPath(p), "canonical_path");
-  string[] a = p.Substring(3).Split(new char[] { Path.DirectorySeparatorChar });
-  foreach (string s in a) Need(s.Length > 0 && !s.EndsWith(".") && !s.EndsWith(" ") && !s.Contains(":"), "path_alias");
+  foreach (string s in p.Substring(3).Split(Path.DirectorySeparatorChar)) Need(s.Length > 0 && !s.EndsWith(".") && !s.EndsWith(" ") && !s.Contains(":"), "path_alias");
   // Walks from the path up through each existing ancestor, so a junction or symlink anywhere above
   // the target is rejected, not just at the leaf.
   for (string x = p; x != null; x = Path.GetDirectoryName(x.TrimEnd(Path.DirectorySeparatorChar))) if (File.Exists(x) || Directory.Exists(x)) Need((File.GetAttributes(x) & FileAttributes.ReparsePoint) == 0, "reparse");

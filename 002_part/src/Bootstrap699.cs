@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using System.Text;
 using System.Windows.Forms;
-using File = System.IO.File;
 using System.Web.Script.Serialization;
 using System.Security.Cryptography;
 using System.Diagnostics;
@@ -69,8 +68,8 @@ static void Shortcut(string self,string home,bool create){
  string n=Safe(Path.Combine(home,"H-Supporter.lnk"));Need(create?!File.Exists(n):File.Exists(n),"shortcut_existing_or_missing");
  object shell=null,lnk=null;
  try{
-  var st=Type.GetTypeFromProgID("WScript.Shell",true);shell=Activator.CreateInstance(st);
-  var t=shell.GetType();lnk=t.InvokeMember("CreateShortcut",BindingFlags.InvokeMethod,null,shell,new object[]{n});
+  shell=Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell",true));
+  lnk=shell.GetType().InvokeMember("CreateShortcut",BindingFlags.InvokeMethod,null,shell,new object[]{n});
   var l=lnk.GetType();
   if(create){
    l.InvokeMember("TargetPath",BindingFlags.SetProperty,null,lnk,new object[]{self});
@@ -145,7 +144,7 @@ static void ValidateArgs(string[] a){
    mode.AddRange(new[]{args.Contains("--install")?"--install":"--gui","--source",versioned,"--bootstrap",self});if(inspectUi)mode.Add("--inspect-ui");
    foreach(string name in new[]{"--base","--data","--sender","--broadcaster"}){int i=Array.IndexOf(args,name);if(i>=0)mode.AddRange(new[]{name,args[i+1]});}
   }
-  var psi=new ProcessStartInfo(python){Arguments=string.Join(" ",System.Linq.Enumerable.Select(mode,Quote)),WorkingDirectory=versioned,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
+  var psi=new ProcessStartInfo(python){Arguments=string.Join(" ",mode.Select(Quote)),WorkingDirectory=versioned,UseShellExecute=false,CreateNoWindow=true,WindowStyle=ProcessWindowStyle.Hidden};
   // Host variables are removed so the interpreter and Tcl/Tk load only from the bundled runtime.
   // PATH is rebuilt from the bundle and System32 alone.
   foreach(string name in new[]{"PATH","PYTHONPATH","PYTHONHOME","NODE_OPTIONS","NODE_PATH","TCL_LIBRARY","TK_LIBRARY"})psi.EnvironmentVariables.Remove(name);

@@ -27,8 +27,8 @@ public static class OnlinePins699
     /// indexer. Each value is 64 lowercase hex characters, which is the 32-byte length of a SHA-256
     /// digest.
     /// </summary>
-    public static readonly System.Collections.Generic.Dictionary<string, string> Files =
-        new System.Collections.Generic.Dictionary<string, string>()
+    public static readonly Dictionary<string, string> Files =
+        new Dictionary<string, string>()
     {
             { "InstallerCore.exe", "70875dee07b3900691dc699b22d9ada0e9b4f273bcbaba3585f1d5c07b160837" },
             { "installer699.py", "78fe7008bb3d393bd2a172e098a23f2a778978bba1dde739007d73f91c703c03" },
