@@ -93,7 +93,7 @@ public static class SingleSetup699 {
    }
   }
   // The record is written last, only after a fresh extraction has passed every check; a failure
-  // before this leaves a root without a record, which line 48 then refuses.
+  // before this leaves a root without a record, which the record check at the top then refuses.
   if (fresh) using (FileStream s = new FileStream(record, FileMode.CreateNew, FileAccess.Write)) { byte[] z=System.Text.Encoding.ASCII.GetBytes(SinglePins699.Zip); s.Write(z,0,z.Length); }
  }
  [STAThread] public static int Main(string[] args) {
